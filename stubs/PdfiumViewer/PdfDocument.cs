@@ -37,12 +37,6 @@ namespace PdfiumViewer
       }
     }
 
-    ~PdfDocument()
-    {
-      lock (pdfiumLock)
-        FPDF_CloseDocument(document);
-    }
-
     public static PdfDocument Load(string path)
     {
       lock (pdfiumLock)
@@ -85,9 +79,6 @@ namespace PdfiumViewer
 
     [DllImport("pdfium")]
     private static extern uint FPDF_GetLastError();
-
-    [DllImport("pdfium")]
-    private static extern void FPDF_CloseDocument(IntPtr document);
 
     [DllImport("pdfium")]
     private static extern int FPDF_GetPageCount(IntPtr document);

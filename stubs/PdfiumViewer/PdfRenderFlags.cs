@@ -7,7 +7,6 @@ namespace PdfiumViewer
   [Flags]
   public enum PdfRenderFlags
   {
-    None = 0,
     LcdText = 0x02
   }
 }
