@@ -22,7 +22,7 @@ namespace DeepL.Views.Ocr
         // between pages rather than mid-render.
         cancellationToken.ThrowIfCancellationRequested();
 
-        var document = PdfDocument.Load(filename);
+        using var document = PdfDocument.Load(filename);
 
         // render document
         for (var page = 0; page < document.PageCount; page++)

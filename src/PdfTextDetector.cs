@@ -38,11 +38,12 @@ namespace DeepL.Views.Ocr
       CancellationToken cancellationToken = new CancellationToken()
     )
     {
+      IList<Image> images = null;
       try
       {
         cancellationToken.ThrowIfCancellationRequested();
         
-        var images = await pdfRenderer.RenderPdfAsync(pdfFilename, cancellationToken);
+        images = await pdfRenderer.RenderPdfAsync(pdfFilename, cancellationToken);
 
         // detect seperately to parallelize threads
         var allTexts = new List<string>();
@@ -87,6 +88,13 @@ namespace DeepL.Views.Ocr
       {
         logger.Warning("Exception during detecting text from pdf file {File}: {Exception}", pdfFilename, e);
         return PdfTextDetectionResult.Failed(pdfFilename);
+      }
+      finally
+      {
+        // Every page task has ended here, so the rendered pages are no longer in use.
+        if (images != null)
+          foreach (var image in images)
+            image.Dispose();
       }
     }
   }

@@ -91,6 +91,13 @@ namespace DeepL.Views.Ocr
       base.OnKeyDown(e);
     }
 
+    protected override void OnClosed(EventArgs e)
+    {
+      // The screenshot is only cropped while the view is open.
+      bitmap.Dispose();
+      base.OnClosed(e);
+    }
+
     protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
     {
       base.OnMouseLeftButtonDown(e);
@@ -230,7 +237,7 @@ namespace DeepL.Views.Ocr
           ShowErrorMessage(Texts.ocr_screen_capture_error);
         }
       }
-      catch (TaskCanceledException)
+      catch (OperationCanceledException)
       {
         // Cancellation comes from Escape, which already closes the view, so no error message is
         // shown.
@@ -246,6 +253,7 @@ namespace DeepL.Views.Ocr
         // Reset even on error, so the user can draw a new selection after a failure.
         translationCancelSource.Dispose();
         translationCancelSource = null;
+        selectedBitmap.Dispose();
 
         ProcessingPanel.Visibility = Visibility.Hidden;
         SelectingPanel.Visibility = Visibility.Visible;

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 
 namespace PdfiumViewer
 {
-  public sealed class PdfDocument
+  public sealed class PdfDocument : IDisposable
   {
     // PDFium is not thread-safe, so every call into it is serialised on this lock.
     private static readonly object pdfiumLock = new object();
@@ -71,11 +71,23 @@ namespace PdfiumViewer
       return image;
     }
 
+    /// <summary>
+    /// Closes the document, which releases PDFium's hold on the file.
+    /// </summary>
+    public void Dispose()
+    {
+      lock (pdfiumLock)
+        FPDF_CloseDocument(document);
+    }
+
     [DllImport("pdfium")]
     private static extern void FPDF_InitLibrary();
 
     [DllImport("pdfium", CharSet = CharSet.Ansi)]
     private static extern IntPtr FPDF_LoadDocument(string filePath, string password);
+
+    [DllImport("pdfium")]
+    private static extern void FPDF_CloseDocument(IntPtr document);
 
     [DllImport("pdfium")]
     private static extern uint FPDF_GetLastError();

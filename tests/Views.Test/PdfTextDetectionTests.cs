@@ -1,4 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
@@ -19,6 +25,18 @@ namespace DeepL.Views.Test
       return builder.Build().Resolve<IPdfTextDetector>();
     }
 
+    [DllImport("libc")]
+    private static extern int readlink(string path, byte[] buffer, int size);
+
+    // The files this process holds open, read from the links in Linux's /proc/self/fd.
+    private static IEnumerable<string> OpenFiles()
+    {
+      var buffer = new byte[4096];
+      return Directory.GetFileSystemEntries("/proc/self/fd")
+        .Select(link => Encoding.UTF8.GetString(buffer, 0, Math.Max(0, readlink(link, buffer, buffer.Length))))
+        .ToList();
+    }
+
     [Fact]
     public async Task DetectsTheTextOfEachPageInPageOrder()
     {
@@ -31,6 +49,8 @@ namespace DeepL.Views.Test
       Assert.Equal(2, result.PageCount);
       Assert.Equal(languages, result.UsedLanguages);
       Assert.Equal(filename, result.Filename);
+      // The rendered document is closed, so PDFium no longer holds the file open.
+      Assert.DoesNotContain(Path.GetFullPath(filename), OpenFiles());
     }
 
     [Fact]
